@@ -56,14 +56,14 @@ namespace Unity.Licensing.Platform
             // Captures exactly two digits after "Microsoft Windows", so for a description such as
             // "Microsoft Windows 11 ..." the group is "11", while a one-digit version such as
             // "6.1" gives no match at all.
-            var matche = Regex.Match(RuntimeInformation.OSDescription, @"Microsoft\sWindows\s([0-9]{2})");
+            var match = Regex.Match(RuntimeInformation.OSDescription, @"Microsoft\sWindows\s([0-9]{2})");
 
             try
             {
                 // When the regex did not match, the group text is empty, TryParse fails and
                 // control falls through to false; a captured "11" parses and passes the test 10 <=
                 // 11.
-                if (int.TryParse(matche.Groups[1].ToString(), out var version) && 10 <= version)
+                if (int.TryParse(match.Groups[1].ToString(), out var version) && 10 <= version)
                     return true;
             }
             catch (Exception e)
