@@ -8,7 +8,6 @@ namespace Unity.Licensing.Platform.Tests
     /// <summary>
     /// Folders, configuration files, licence search paths and mutex names of <see cref="UnityPaths"/>.
     /// </summary>
-    [Collection("CurrentEnvironment")]
     public class UnityPathsTests
     {
         static readonly string Config = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
